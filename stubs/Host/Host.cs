@@ -1,5 +1,5 @@
-// Stand-in for the host CAD/CAM program, which can't be had here: a main window with a Tools menu,
-// a drawing view, a prompt line and a message log, and the API types that the plug-in calls.
+// Stand-in for the host CAD/CAM program: its window, view, menu, prompt line and log, and the API
+// types that the plug-in calls.
 using System;
 using System.Drawing;
 using System.Globalization;
@@ -8,6 +8,7 @@ using System.Windows.Forms;
 using CamBam.CAD;
 using CamBam.Geom;
 using CamBam.UI;
+using Microsoft.VisualBasic;
 
 namespace CamBam
 {
@@ -19,24 +20,23 @@ namespace CamBam
         public static void Main(string[] args)
         {
             DrawingView view = new DrawingView();
-            CamBamUI.MainUI = new CamBamUI();
-            CamBamUI.MainUI.ActiveView = view;
+            CamBamUI ui = CamBamUI.MainUI = new CamBamUI();
+            ui.ActiveView = view;
+            ui.Menus.mnuTools.DropDownItems.Add("Measure").Name = "mnuToolsMeasure";
+            MenuStrip menu = new MenuStrip();
+            menu.Items.Add(ui.Menus.mnuTools);
             TopWindow = new Form();
             TopWindow.Text = "Stand-in host";
             TopWindow.Size = new Size(640, 480);
             TopWindow.KeyPreview = true;
-            MenuStrip menu = new MenuStrip();
-            menu.Items.Add(CamBamUI.MainUI.Menus.mnuTools);
             TopWindow.Controls.AddRange(new Control[] { view, view.PromptLabel, view.PromptBox, menu });
             foreach (string path in args)
-            {
                 foreach (Type t in Assembly.LoadFrom(path).GetTypes())
                 {
                     MethodInfo init = t.GetMethod("InitPlugin", new Type[] { typeof(CamBamUI) });
                     if (init != null && init.IsStatic)
-                        init.Invoke(null, new object[] { CamBamUI.MainUI });
+                        init.Invoke(null, new object[] { ui });
                 }
-            }
             Application.Run(TopWindow);
         }
 
@@ -45,26 +45,11 @@ namespace CamBam
             Console.WriteLine(message);
         }
 
+        // Cancel gives null.
         public static object PromptForValue(string title, string prompt, Type type, object defaultValue)
         {
-            Form f = new Form();
-            f.Text = title;
-            f.Size = new Size(320, 140);
-            Label label = new Label();
-            label.Text = prompt;
-            label.Dock = DockStyle.Top;
-            TextBox box = new TextBox();
-            box.Text = Convert.ToString(defaultValue);
-            box.Dock = DockStyle.Top;
-            Button ok = new Button();
-            ok.Text = "OK";
-            ok.DialogResult = DialogResult.OK;
-            ok.Dock = DockStyle.Bottom;
-            f.AcceptButton = ok;
-            f.Controls.AddRange(new Control[] { ok, box, label });
-            if (f.ShowDialog(TopWindow) != DialogResult.OK)
-                return null;
-            return Convert.ChangeType(box.Text, type, CultureInfo.InvariantCulture);
+            string text = Interaction.InputBox(prompt, title, Convert.ToString(defaultValue));
+            return text == "" ? null : Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
         }
     }
 
@@ -80,7 +65,6 @@ namespace CamBam.Util
 {
     public static class TextTranslation
     {
-        // No translations ship with the stand-in.
         public static string Translate(string text)
         {
             return text;
@@ -114,7 +98,8 @@ namespace CamBam.Geom
 
         public double Length()
         {
-            return Math.Sqrt((p2.X - p1.X) * (p2.X - p1.X) + (p2.Y - p1.Y) * (p2.Y - p1.Y) + (p2.Z - p1.Z) * (p2.Z - p1.Z));
+            double x = p2.X - p1.X, y = p2.Y - p1.Y, z = p2.Z - p1.Z;
+            return Math.Sqrt(x * x + y * y + z * z);
         }
     }
 }
@@ -125,11 +110,10 @@ namespace CamBam.CAD
     {
     }
 
-    // The host's two-point pick mode: the first point picked starts the line, the second ends it.
     public class MeasureEditMode
     {
         protected ICADView _ActiveView;
-        protected MeasureEditMode _emode; // the mode that tracks the cursor: this one
+        protected MeasureEditMode _emode; // tracks the cursor: this mode
         protected Point3F _p1;
         private bool _firstPicked;
         public Point3F CurrentPoint;
@@ -176,13 +160,6 @@ namespace CamBam.UI
     public class Menus
     {
         public ToolStripMenuItem mnuTools = new ToolStripMenuItem("Tools");
-
-        public Menus()
-        {
-            ToolStripMenuItem measure = new ToolStripMenuItem("Measure");
-            measure.Name = "mnuToolsMeasure";
-            mnuTools.DropDownItems.Add(measure);
-        }
     }
 
     public interface ICADView
@@ -195,8 +172,8 @@ namespace CamBam.UI
 
     public class Display3D
     {
-        private Graphics g;
-        private ICADView view;
+        Graphics g;
+        ICADView view;
 
         public Display3D(Graphics g, ICADView view)
         {
@@ -212,23 +189,17 @@ namespace CamBam.UI
         public void DrawText(string text, Font font, Color textColor, Color backColor, float x, float y, bool fillBack)
         {
             if (fillBack)
-            {
-                using (SolidBrush back = new SolidBrush(backColor))
-                    g.FillRectangle(back, new RectangleF(new PointF(x, y), g.MeasureString(text, font)));
-            }
-            using (SolidBrush fore = new SolidBrush(textColor))
-                g.DrawString(text, font, fore, x, y);
+                g.FillRectangle(new SolidBrush(backColor), new RectangleF(new PointF(x, y), g.MeasureString(text, font)));
+            g.DrawString(text, font, new SolidBrush(textColor), x, y);
         }
     }
 
-    // The drawing view, 20 pixels a drawing unit, Y up, with the origin 40 pixels in from its
-    // lower left corner; the prompt line under it picks a point typed as x,y,z.
+    // 20 pixels a drawing unit, Y up, the origin 40 pixels in from the lower left corner.
     public class DrawingView : Control, ICADView
     {
         public MeasureEditMode EditMode;
         public Label PromptLabel = new Label();
         public TextBox PromptBox = new TextBox();
-        private CADFile file = new CADFile();
 
         public DrawingView()
         {
@@ -241,10 +212,7 @@ namespace CamBam.UI
             PromptBox.KeyPress += new KeyPressEventHandler(PromptBox_KeyPress);
         }
 
-        public CADFile CADFile
-        {
-            get { return file; }
-        }
+        public CADFile CADFile { get; } = new CADFile();
 
         public void SetEditMode(MeasureEditMode mode)
         {
@@ -273,7 +241,6 @@ namespace CamBam.UI
 
         protected override void OnMouseMove(MouseEventArgs e)
         {
-            base.OnMouseMove(e);
             if (EditMode == null)
                 return;
             EditMode.CurrentPoint = new Point3F((e.X - 40) / 20.0, (Height - 40 - e.Y) / 20.0, 0);
@@ -282,12 +249,11 @@ namespace CamBam.UI
 
         protected override void OnMouseDown(MouseEventArgs e)
         {
-            base.OnMouseDown(e);
             if (EditMode != null && e.Button == MouseButtons.Left)
                 EditMode.PickPoint(EditMode.CurrentPoint);
         }
 
-        // The prompt line takes coordinates only, so a shortcut pressed there adds no letter to it.
+        // Takes coordinates only, so a shortcut pressed there adds no letter.
         void PromptBox_KeyPress(object sender, KeyPressEventArgs e)
         {
             e.Handled = char.IsLetter(e.KeyChar);
@@ -297,10 +263,9 @@ namespace CamBam.UI
         {
             if (EditMode == null || e.KeyCode != Keys.Enter)
                 return;
-            string[] xyz = PromptBox.Text.Split(',');
+            double[] xyz = Array.ConvertAll(PromptBox.Text.Split(','), s => double.Parse(s, CultureInfo.InvariantCulture));
             PromptBox.Text = "";
-            EditMode.PickPoint(new Point3F(double.Parse(xyz[0], CultureInfo.InvariantCulture),
-                double.Parse(xyz[1], CultureInfo.InvariantCulture), double.Parse(xyz[2], CultureInfo.InvariantCulture)));
+            EditMode.PickPoint(new Point3F(xyz[0], xyz[1], xyz[2]));
         }
     }
 }
