@@ -12,12 +12,11 @@ namespace MeasureXYZ
         public static CamBamUI _ui;
 
         /// <summary>
-        /// Read once when the class is first used, so later view switches are not picked up by
-        /// MyMain, which always uses this view.
+        /// Set again to the active view each time MyMain starts.
         /// </summary>
         public static CamBam.UI.ICADView view = CamBam.UI.CamBamUI.MainUI.ActiveView;
 
-        public static CADFile myfile = view.CADFile;
+        public static CADFile myfile = view?.CADFile;
 
         public static double[] vals2 = new double[4];
 
@@ -78,6 +77,7 @@ namespace MeasureXYZ
 
         public static void MyMain()
         {
+            view = CamBamUI.MainUI.ActiveView;
             MeasureXYZEditMode emode = new MeasureXYZEditMode(view);
             emode.DefaultValue = null;
             emode.Prompt = CamBam.Util.TextTranslation.Translate("Enter first XYZ measure point");

@@ -72,6 +72,8 @@ public class MeasureTests
         Press(Keys.Control | Keys.Shift | Keys.M);
         CamBamUI.MainUI.ActiveView = null;
         Press(Keys.Shift | Keys.M);
+        CamBamUI.MainUI.ActiveView = new DrawingView();
+        Press(Keys.Shift | Keys.M);
         CamBamUI.MainUI.ActiveView = view;
         Assert.Null(view.EditMode);
         Press(Keys.Shift | Keys.M);
