@@ -110,7 +110,7 @@ namespace MeasureXYZ
 
     public class MeasureXYZEditMode : CamBam.CAD.MeasureEditMode
     {
-        private System.Drawing.Font myfont;
+        private System.Drawing.Font myfont = new System.Drawing.Font(System.Drawing.FontFamily.GenericSansSerif, 10);
 
         double[] vals = new double[4];
         public MeasureXYZEditMode(CamBam.UI.ICADView iv)
@@ -123,8 +123,6 @@ namespace MeasureXYZ
         public override void OnPaint(CamBam.UI.ICADView iv, CamBam.UI.Display3D d3d)
         {
             base.OnPaint(iv, d3d);
-            // A new font is created on every paint.
-            myfont = new System.Drawing.Font(System.Drawing.FontFamily.GenericSansSerif, 10);
             double angle = 0;
 
             Line3F l3 = new Line3F(_p1, _emode.CurrentPoint);
