@@ -20,7 +20,7 @@ namespace MeasureXYZ
 
         public static double[] vals2 = new double[4];
 
-        public static string Value1 = null;
+        public static string Distance = null;
 
         public static Point3F lstart;
         public static Point3F lend;
@@ -100,9 +100,9 @@ namespace MeasureXYZ
                 CamBam.ThisApplication.AddLogMessage("Y = " + vals2[1]);
                 CamBam.ThisApplication.AddLogMessage("Z = " + vals2[2]);
                 CamBam.ThisApplication.AddLogMessage("Angle = " + vals2[3]);
-                CamBam.ThisApplication.AddLogMessage("Distance = " + Value1);
+                CamBam.ThisApplication.AddLogMessage("Distance = " + Distance);
                 CamBam.ThisApplication.PromptForValue(CamBam.Util.TextTranslation.Translate("Distance"), CamBam.Util.TextTranslation.Translate("The distance measured in drawing units"),
-                    typeof(string), Value1);
+                    typeof(string), Distance);
 
             }
         }
@@ -136,7 +136,7 @@ namespace MeasureXYZ
 
             // Holds the full three-dimensional length as unformatted text, recomputed on every
             // repaint while the second point moves.
-            Measure2.Value1 = (l3.Length().ToString());
+            Measure2.Distance = (l3.Length().ToString());
             // Converts radians to degrees; Atan2 gives -180 to 180 measured from the +X axis using
             // only X and Y, so Z never affects the angle.
             angle = 57.29577951308232 * (Math.Atan2(l3.p2.Y - _p1.Y, l3.p2.X - _p1.X));
