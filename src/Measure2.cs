@@ -27,7 +27,7 @@ namespace MeasureXYZ
 
         public static void InitPlugin(CamBamUI ui)
         {
-            CamBam.ThisApplication.TopWindow.KeyDown += new System.Windows.Forms.KeyEventHandler(tb_KeyDown);
+            CamBam.ThisApplication.TopWindow.KeyDown += new System.Windows.Forms.KeyEventHandler(TopWindow_KeyDown);
             _ui = ui;
 
             ToolStripMenuItem mi;
@@ -53,7 +53,7 @@ namespace MeasureXYZ
             }
         }
 
-        static void tb_KeyDown(object sender, KeyEventArgs e)
+        static void TopWindow_KeyDown(object sender, KeyEventArgs e)
         {
             // don't process if ActiveView is NULL
             if (CamBamUI.MainUI.ActiveView == null)
